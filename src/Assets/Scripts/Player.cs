@@ -77,6 +77,7 @@ public class Player : MonoBehaviour
 			int randomBack = Random.Range(0, backgroundSprites.Length);
 			PlayerPrefs.SetInt("Background" + currentLevel, randomBack);
 		}
+		background.GetComponent<Image>().sprite = backgroundSprites[PlayerPrefs.GetInt("Background" + currentLevel)];
 
 		numberOfCirclesForLevel = currentLevel + 2;
 
