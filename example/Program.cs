@@ -1,4 +1,4 @@
-// The start: does the engine's part. It builds the two scenes, runs frames, takes typed commands and prints the screen.
+// The start: does the engine's part (the scenes, the frames, typed commands, the screen as text).
 using System;
 using System.Linq;
 using UnityEngine;
@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 public static class Program
 {
-	public static TitleController title;
+	static TitleController title;
 	public static Player player;
 
 	public static void Main()
@@ -75,7 +75,6 @@ public static class Program
 
 	static void Title()
 	{
-		player = null;
 		title = Make<TitleController>("Title", null);
 		title.bestScoreText = Make<Text>("Best Score", null).gameObject;
 	}

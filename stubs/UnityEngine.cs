@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine, 2D only: the members that the scripts and the start call; no renderer,
-// no physics beyond circle triggers.
+// Stand-in for the Unity engine, 2D only: what the scripts and the start call; no renderer, no other physics.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -148,8 +147,8 @@ namespace UnityEngine
 		internal float angle;
 		internal readonly List<Transform> children = new();
 		public Transform parent { get; private set; }
-		internal float Scale => (parent == null ? 1f : parent.Scale) * localScale.x;
-		float Angle => (parent == null ? 0f : parent.Angle) + angle;
+		internal float Scale => (parent?.Scale ?? 1f) * localScale.x;
+		float Angle => (parent?.Angle ?? 0f) + angle;
 
 		public Vector3 position
 		{
@@ -173,7 +172,7 @@ namespace UnityEngine
 		{
 			Vector3 world = position;
 			Quaternion turn = rotation;
-			float scale = Scale / (newParent == null ? 1f : newParent.Scale);
+			float scale = Scale / (newParent?.Scale ?? 1f);
 			parent?.children.Remove(this);
 			parent = newParent;
 			newParent?.children.Add(this);
@@ -201,7 +200,7 @@ namespace UnityEngine
 
 	public class WaitForSeconds
 	{
-		public readonly float seconds;
+		public float seconds;
 		public WaitForSeconds(float seconds) => this.seconds = seconds;
 	}
 

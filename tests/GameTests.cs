@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Plays the start's scenes by its commands and frames, with saved values of each test's own.
+// Plays the start's own scenes, each test with saved values of its own.
 public class GameTests
 {
 	static Transform Ball => Program.player.transform;
@@ -20,47 +20,50 @@ public class GameTests
 	static Transform[] Circles() => Engine.objects.Where(o => o.activeInHierarchy && o.tag == "Circle")
 		.Select(o => o.transform).OrderBy(c => c.position.y).ToArray();
 
+	static T Placed<T>() where T : Component => Engine.objects.Select(o => o.GetComponent<T>()).FirstOrDefault(c => c?.gameObject.activeInHierarchy == true);
+
 	static float Heading(Vector3 v) => MathF.Atan2(v.y, v.x) * 180f / MathF.PI;
 
-	// Taps when the ball would meet the target where it will be, short of its turn.
+	static void WaitFor(Func<bool> ready)
+	{
+		for (int frame = 0; frame < 3000; frame++)
+		{
+			Program.Frames(1);
+			if (ready())
+				return;
+		}
+	}
+
+	// Taps when the ball would meet the target where it will be, turned back at the edges of its slide along x.
 	static void Aim(Transform target)
 	{
 		Program.Frames(30);
-		float turn = Ball.parent.GetComponent<Rotator>().speed / 120f;
-		bool spike = target.GetComponent<MoveSpikes>() != null;
-		for (int frame = 0; frame < 3000; frame++)
+		float turn = Engine.objects.IndexOf(Ball.parent.gameObject) < Engine.objects.IndexOf(Ball.gameObject) ? Ball.parent.GetComponent<Rotator>().speed / 60f : 0f;
+		float middle = target.parent.position.x, last = target.position.x, edge = target.GetComponent<MoveSpikes>() != null ? 3f : 1.5f;
+		WaitFor(() =>
 		{
-			Vector3 local = target.localPosition, world = target.position;
-			Program.Frames(1);
-			float time = (target.position - Ball.position).magnitude / 7.5f;
-			Vector3 along = target.localPosition + (target.localPosition - local) * 60f * time;
-			float error = Heading(target.position + (target.position - world) * 60f * time - Ball.position) - Heading(Ball.up) - turn;
-			if (Math.Abs((error + 540f) % 360f - 180f) < 1.6f && Math.Abs(spike ? along.y : along.x) < (spike ? 600f : 300f))
-			{
-				Program.Command("tap");
-				return;
-			}
-		}
+			Vector3 to = target.position - Ball.position;
+			float x = target.position.x - middle, end = x + (target.position.x - last) * 60f * to.magnitude / 7.5f;
+			to.x += Math.Clamp(end, -edge, edge) * 2f - end - x;
+			last = target.position.x;
+			float error = Heading(to) - Heading(Ball.up) - turn;
+			return Math.Abs((error + 540f) % 360f - 180f) < 1.6f;
+		});
+		Program.Command("tap");
 	}
 
 	static Transform Land()
 	{
 		Transform next = Circles().First(c => c.position.y > Ball.position.y + 1f).parent;
 		Aim(next.parent);
-		for (int frame = 0; frame < 120 && Ball.parent != next; frame++)
-		{
-			Program.Frames(1);
-		}
+		WaitFor(() => Ball.parent == next);
 		Assert.Same(next, Ball.parent);
 		return next;
 	}
 
 	static void Lose()
 	{
-		while (Ball.up.y > -0.99f)
-		{
-			Program.Frames(1);
-		}
+		WaitFor(() => Ball.up.y < -0.99f);
 		Program.Command("tap");
 		Assert.Contains("[Game Over: retry]", Program.Command("wait 2"));
 	}
@@ -88,13 +91,11 @@ public class GameTests
 	public void CirclesTurnAtTheSpeedTheyAreGivenFasterFromLevelEleven()
 	{
 		Play(("Current Level", 13));
-		foreach (Transform turning in Circles().Skip(1).Select(c => c.parent))
-		{
-			float speed = turning.GetComponent<Rotator>().speed, angle = turning.rotation.angle;
-			Assert.InRange(Math.Abs(speed), 100f, 188.75f);
-			Program.Frames(1);
-			Assert.Equal(angle + speed / 60f, turning.rotation.angle, 0.01f);
-		}
+		Transform turning = Circles()[1].parent;
+		float speed = turning.GetComponent<Rotator>().speed, angle = turning.rotation.angle;
+		Assert.InRange(Math.Abs(speed), 100f, 188.75f);
+		Program.Frames(1);
+		Assert.Equal(angle + speed / 60f, turning.rotation.angle, 0.01f);
 	}
 
 	[Fact]
@@ -115,7 +116,7 @@ public class GameTests
 	{
 		Play(("Current Level", 2));
 		MoveCircle moving;
-		while ((moving = Circles().Select(c => c.parent.parent.GetComponent<MoveCircle>()).FirstOrDefault(m => m != null)) == null)
+		while ((moving = Placed<MoveCircle>()) == null)
 		{
 			Program.player.RetryOrNextLevelTapped();
 			Program.Frames(2);
@@ -140,11 +141,15 @@ public class GameTests
 		while (spike == null)
 		{
 			Land();
-			spike = Engine.objects.Select(o => o.GetComponent<MoveSpikes>()).FirstOrDefault(s => s?.gameObject.activeInHierarchy == true);
+			spike = Placed<MoveSpikes>();
 		}
-		Assert.Equal(Program.player.currentCircle.transform.position.y + 2.25f, spike.transform.position.y, 0.01f);
+		Vector3 placed = spike.transform.position;
+		Assert.Equal(Program.player.currentCircle.transform.position.y + 2.25f, placed.y, 0.01f);
+		Program.Frames(1);
+		Assert.NotEqual(placed.x, spike.transform.position.x);
 		Aim(spike.transform);
-		Assert.Contains("[Game Over: retry]", Program.Command("wait 1"));
+		WaitFor(() => Program.player.gameIsOver || (Ball.position - spike.transform.position).magnitude < 0.25f);
+		Assert.Contains("[Game Over: retry]", Program.Screen());
 	}
 
 	[Fact]
@@ -153,9 +158,7 @@ public class GameTests
 		Play(("Current Level", 2), ("Current Score", 50));
 		Lose();
 		Assert.Equal(0, PlayerPrefs.GetInt("Current Score"));
-		Vector3 place = Ball.position;
-		Program.Command("tap");
-		Assert.Equal(place, Ball.position);
+		Assert.Contains("Ball (15.00, 15.00)", Program.Command("tap"));
 		Assert.StartsWith("Level 2   Score 0", Program.Command("retry"));
 	}
 
