@@ -102,7 +102,7 @@ public class Player : MonoBehaviour
 		float ratio = 1f;
 		if (currentLevel > 10)
 		{
-			ratio = (float)(currentLevel - 10) / 10f + 1f;
+			ratio = (currentLevel - 10) / 10f + 1f;
 			if (ratio > 1.25f)
 			{
 				ratio = 1.25f;
@@ -206,7 +206,7 @@ public class Player : MonoBehaviour
 				float ratio = 1f;
 				if (currentLevel > 10)
 				{
-					ratio = (float)(currentLevel - 10) / 10f + 1f;
+					ratio = (currentLevel - 10) / 10f + 1f;
 					if (ratio > 1.25f)
 					{
 						ratio = 1.25f;
